@@ -101,6 +101,8 @@ namespace Gallavio
                     {
                         storelist.Add(reader.Fields);
                     }
+                    // Sets how many points load_file_data plots, as Open_TXT_File does.
+                    lllll = Math.Min(storelist.Count, Form1.CCD_DATA_PACK_SIZE);
                     // Points are capped at Form1.CCD_DATA_PACK_SIZE so they fit the fixed buffers.
                     // Shorter files fill only the first storelist.Count slots.
                     if (storelist.Count >= Form1.CCD_DATA_PACK_SIZE)
@@ -338,7 +340,7 @@ namespace Gallavio
             }
             else
             {
-                // The normal path plots column k over the lllll points of the last TXT open. k
+                // The normal path plots column k over the lllll points of the last open. k
                 // must be below 10.
                 for (int i = 0; i < lllll; i++)
                 {
