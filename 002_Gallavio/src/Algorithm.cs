@@ -439,14 +439,13 @@ namespace Gallavio
             for (int i = 0; i < count; i++)
             {
                 int k = i;
-                // The pivot search compares absolute values against a signed max and keeps the
-                // smaller, so it does not pick the largest pivot; a zero pivot on the diagonal
-                // yields infinity or NaN in the division below.
+                // Partial pivoting: the row with the largest absolute value in column i becomes the
+                // pivot row, so a zero on the diagonal is swapped away when another row has a value.
                 double max = guass[i, i];
 
                 for (int j = i; j < count; j++)
                 {
-                    if (Math.Abs(guass[j, i]) < max)
+                    if (Math.Abs(guass[j, i]) > Math.Abs(max))
                     {
                         max = guass[j, i];
                         k = j;
@@ -658,10 +657,8 @@ namespace Gallavio
             double sum = 0;
             for (int i = 0; i < length; i++)
             {
-                if (arr1[i] == 0 && n1 == 0 || arr2[i] == 0 && n2 == 0)
-                    sum++;
-                else
-                    sum += Math.Pow(arr1[i], n1) * Math.Pow(arr2[i], n2);
+                // Math.Pow(0, 0) is 1, so a zero to the power 0 counts as 1 times the other factor.
+                sum += Math.Pow(arr1[i], n1) * Math.Pow(arr2[i], n2);
             }
             return sum;
         }
