@@ -237,6 +237,10 @@ namespace Tests
 
             double[] flat = Enumerable.Repeat(1200.0, 4096).ToArray();
             Assert.Equal(1000f, wrapper.getdata(flat, 0, true)[5]);
+            // A spike of 1000 over the dark level comes back both dark-corrected and smoothed.
+            flat[2000] = 2200;
+            Assert.InRange(wrapper.getdata(flat, 2, true)[2000], 1199f, 1200f);
+            flat[2000] = 1200;
             Assert.Equal(1000f, wrapper.getdata1(flat, 3, true, true, true, 1)[5]);
             Assert.Equal(1000f, wrapper.getdata2(flat, 3, true, true, true, 1)[5]);
             Assert.Equal(1000f, wrapper.getPower(flat.Select(v => (int)v).ToArray(), 3, 1)[5]);
@@ -277,9 +281,7 @@ namespace Tests
         [Fact]
         public void SetNonlinearity_KnownResponseIsInverted()
         {
-            // Device memory holds a two-term set, so the wrapper tracks two coefficients.
-            wrapper.writeNonlinearityCoefficientsToSpectrometer(new float[] { 1, 0 });
-            wrapper.initialize();
+            // Device memory and the set read at initialize hold the one-term set {1}.
             Assert.True(wrapper.setNonlinearityCorrectionCoefficient(new float[] { 1, -3e-6f }));
 
             // R(x) = x * (1 - 3e-6 x) counts 20000 as 18800, and 40000 as 35200.

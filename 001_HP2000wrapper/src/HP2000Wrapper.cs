@@ -69,7 +69,7 @@ namespace HP2000_wrapper
         /// <summary>
         /// These coefficient sets hold pointers that the native driver returned. They are reloaded
         /// in the constructor and in initialize, so a later set call is not seen here until one of
-        /// those runs again.
+        /// those runs again; setNonlinearityCorrectionCoefficient reloads its own set at once.
         /// </summary>
         static DarkFactorArraysp darkfactorarraysp = new DarkFactorArraysp();
         static FactorArraysp linearfactorarraysp = new FactorArraysp();
@@ -1118,9 +1118,9 @@ namespace HP2000_wrapper
                     Marshal.Copy(array, 0, intPtr, n); //把数组拷到指针里
                     SpecFactor.Factor = (float*)intPtr;// --&gt;c#中结构体和C++中结构体的对应关系
                     PT50030dll.setNonlinearityCorrectionCoefficient(SpecFactor);
-                    // Rebuilds the native linearity lookup while the new coefficients are set. It
-                    // uses linearfactorarraysp, which still holds the set read at the last
-                    // initialize or construction.
+                    // Takes the new set from the driver and rebuilds the native linearity lookup
+                    // from it.
+                    linearfactorarraysp = PT50030dll.getNonlinearityCorrectionCoefficient();
                     setlinearpowerarray();
                     // Freed only after setlinearpowerarray has run.
                     Marshal.FreeHGlobal(intPtr); 
@@ -1546,8 +1546,8 @@ namespace HP2000_wrapper
                 }
                 spdll.gaussFilter(raw_data, denoised_data, sigma_selected);
             }
-            // Dark deduction overwrites the filtered output with the dark-corrected raw data. When
-            // deductdark is true, the gauss result is not returned.
+            // With dark deduction the output is the dark-corrected data, smoothed when sigma is
+            // nonzero.
             if (deductdark)
             {
                 // A pixel accumulation of 1 is fixed here, unlike getdata1 and getdata2, which
@@ -1556,6 +1556,10 @@ namespace HP2000_wrapper
                 for (int i = 0; i < original_data.Length; i++)
                 {
                     denoised_data[i] = (float)original_dark[i];
+                }
+                if (sigma_selected != 0)
+                {
+                    spdll.gaussFilter(original_dark, denoised_data, sigma_selected);
                 }
             }
 
