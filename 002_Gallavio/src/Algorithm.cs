@@ -276,9 +276,8 @@ namespace Gallavio
                     {
                         base_signal_after_baseline_data_2[k] = (base_signal_after_baseline_data_temp[k] +
                             base_signal_after_baseline_data_temp[k + 1] + base_signal_after_baseline_data_temp[k + 2]) / 3;
-                        // Difference is taken against temp[k], the left neighbour, not the centre
-                        // sample temp[k+1].
-                        float m = base_signal_after_baseline_data_2[k] - base_signal_after_baseline_data_temp[k];
+                        // Change of the centre sample temp[k+1] in this pass.
+                        float m = base_signal_after_baseline_data_2[k] - base_signal_after_baseline_data_temp[k + 1];
                         dd += (float)Math.Pow(m, 2);
                     }
                     // If std_diff is 0 (e.g. a perfectly linear signal) this divides by zero and
@@ -690,10 +689,9 @@ namespace Gallavio
                 {
                     if (Math.Abs(Guass[i, j]) > max)
                     {
-                        // max stores the signed value, so a negative pivot leaves max negative and
-                        // a later row with a smaller absolute value can still replace it; the zero
-                        // test below only catches an all-zero column.
-                        max = Guass[i, j];//将绝对值最大的一行保存到变量max中去
+                        // max stores the absolute value, so the zero test below only catches an
+                        // all-zero column.
+                        max = Math.Abs(Guass[i, j]);//将绝对值最大的一行保存到变量max中去
                         r = i;//r为绝对值最大的行的行号
                     }
                 }
@@ -768,15 +766,14 @@ namespace Gallavio
                 for (int i = 0; i < num; i++)
                 {
                     // Each padding step grows the previous padded array, so after the loop it is
-                    // datalength + 2*num long; the right edge uses data_temp2_3[datalength - 1],
-                    // which holds the original last sample only on the first step.
+                    // datalength + 2*num long; both edges repeat the last padded sample.
                     data_temp4_7 = new double[data_temp2_3.Length + 2];
                     data_temp4_7[0] = data_temp2_3[0];
                     for (int t = 0; t < data_temp2_3.Length; t++)
                     {
                         data_temp4_7[1 + t] = data_temp2_3[t];
                     }
-                    data_temp4_7[data_temp4_7.Length - 1] = data_temp2_3[datalength - 1];
+                    data_temp4_7[data_temp4_7.Length - 1] = data_temp2_3[data_temp2_3.Length - 1];
                     data_temp2_3 = data_temp4_7;
 
                 }

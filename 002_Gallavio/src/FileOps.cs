@@ -78,7 +78,7 @@ namespace Gallavio
                     melist = reader.Fields;  //标志位
                     if (melist.Count != 2)
                     {
-                        datacount = -1;
+                        return -1;
                     }
 
                     // The ninth record is the column header. Its field count sets how many data
@@ -171,10 +171,11 @@ namespace Gallavio
             // Index of the next point to write. Its value after the loop is the number of lines
             // read.
             int challenge = 0;
+            FileStream fs = null;
             try
             {
                 DataTable testDT = new DataTable();
-                FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default);//直接读取文件
                 string value = ""; //存储读到一行
                 string[] values;
@@ -183,12 +184,11 @@ namespace Gallavio
                 while ((value = sr.ReadLine()) != null)
                 {
                     ////按tab进行分割
-                    values = value.Split('\t');
+                    values = value.Split(new[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < values.Length; i++)
                     {
-                        // Empty fields, such as those from a trailing tab, are not counted. The
-                        // switch therefore sees the real field count, while the values array still
-                        // includes them.
+                        // Empty fields, such as those from a leading, trailing or doubled tab, are
+                        // dropped by the split, so the count and the indexes below agree.
                         if (values[i] != "")
                         {
                             //去除空字符串
@@ -296,11 +296,15 @@ namespace Gallavio
                 //关闭打开的文件流
                 sr.Close();
                 // More than 4096 lines overflow the buffers. The exception is caught as -1, and
-                // these Close calls are then skipped.
+                // the file is closed there.
                 fs.Close();
             }
             catch
             {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
                 datacount = -1;
             }
             return datacount;
