@@ -1553,13 +1553,16 @@ namespace HP2000_wrapper
                 // A pixel accumulation of 1 is fixed here, unlike getdata1 and getdata2, which
                 // pass it through.
                 spdll.deductDark(raw_data, darkfactorarraysp, original_dark, g_integrationTime, 1);
-                for (int i = 0; i < original_data.Length; i++)
-                {
-                    denoised_data[i] = (float)original_dark[i];
-                }
                 if (sigma_selected != 0)
                 {
                     spdll.gaussFilter(original_dark, denoised_data, sigma_selected);
+                }
+                else
+                {
+                    for (int i = 0; i < original_data.Length; i++)
+                    {
+                        denoised_data[i] = (float)original_dark[i];
+                    }
                 }
             }
 
