@@ -15,6 +15,6 @@ test: all
 	xvfb-run -a mono $(RUNNER) tests/bin/Debug/net48/Tests.dll -noshadow
 
 run: all
-	mono 002_Gallavio/bin/Debug/net48/Gallavio.exe
+	mono Gallavio/bin/Debug/net48/Gallavio.exe
 
 .PHONY: all test run
