@@ -29,14 +29,13 @@ namespace Gallavio
         /// can hold at most 10 intensity columns and 4096 points. Every open overwrites the rows it
         /// reaches, and leftover values from an earlier, longer file stay in the rest.
         /// </summary>
-        private static double[,] filedata = new double[10, 4096];
+        private static double[,] filedata = new double[10, Form1.CCD_DATA_PACK_SIZE];
         /// <summary>
         /// X axis shared by every row of filedata. Each open rewrites it from the first column of
         /// the file.
         /// </summary>
-        private static double[] filexwavelen = new double[4096];
+        private static double[] filexwavelen = new double[Form1.CCD_DATA_PACK_SIZE];
         public static string historypath = "History.txt";
-        private string filename;
         private int datacount;
         /// <summary>
         /// 打开一个CSV格式的记录文件
@@ -102,7 +101,7 @@ namespace Gallavio
                         storelist.Add(reader.Fields);
                     }
                     // Sets how many points load_file_data plots, as Open_TXT_File does.
-                    lllll = Math.Min(storelist.Count, Form1.CCD_DATA_PACK_SIZE);
+                    pointcount = Math.Min(storelist.Count, Form1.CCD_DATA_PACK_SIZE);
                     // Points are capped at Form1.CCD_DATA_PACK_SIZE so they fit the fixed buffers.
                     // Shorter files fill only the first storelist.Count slots.
                     if (storelist.Count >= Form1.CCD_DATA_PACK_SIZE)
@@ -170,11 +169,10 @@ namespace Gallavio
             int datacount = 0;
             // Index of the next point to write. Its value after the loop is the number of lines
             // read.
-            int challenge = 0;
+            int pointindex = 0;
             FileStream fs = null;
             try
             {
-                DataTable testDT = new DataTable();
                 fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default);//直接读取文件
                 string value = ""; //存储读到一行
@@ -204,94 +202,94 @@ namespace Gallavio
                     {
 
                         case 2:
-                            filedata[0, challenge] = Double.Parse(values[1]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
                             break;
                         case 3:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
                             break;
                         case 4:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
                             break;
                         case 5:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
                             break;
                         case 6:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
-                            filedata[4, challenge] = Double.Parse(values[5]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
+                            filedata[4, pointindex] = Double.Parse(values[5]);
                             break;
                         case 7:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
-                            filedata[4, challenge] = Double.Parse(values[5]);
-                            filedata[5, challenge] = Double.Parse(values[6]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
+                            filedata[4, pointindex] = Double.Parse(values[5]);
+                            filedata[5, pointindex] = Double.Parse(values[6]);
                             break;
                         case 8:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
-                            filedata[4, challenge] = Double.Parse(values[5]);
-                            filedata[5, challenge] = Double.Parse(values[6]);
-                            filedata[6, challenge] = Double.Parse(values[7]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
+                            filedata[4, pointindex] = Double.Parse(values[5]);
+                            filedata[5, pointindex] = Double.Parse(values[6]);
+                            filedata[6, pointindex] = Double.Parse(values[7]);
                             break;
                         case 9:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
-                            filedata[4, challenge] = Double.Parse(values[5]);
-                            filedata[5, challenge] = Double.Parse(values[6]);
-                            filedata[6, challenge] = Double.Parse(values[7]);
-                            filedata[7, challenge] = Double.Parse(values[8]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
+                            filedata[4, pointindex] = Double.Parse(values[5]);
+                            filedata[5, pointindex] = Double.Parse(values[6]);
+                            filedata[6, pointindex] = Double.Parse(values[7]);
+                            filedata[7, pointindex] = Double.Parse(values[8]);
                             break;
                         case 10:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
-                            filedata[4, challenge] = Double.Parse(values[5]);
-                            filedata[5, challenge] = Double.Parse(values[6]);
-                            filedata[6, challenge] = Double.Parse(values[7]);
-                            filedata[7, challenge] = Double.Parse(values[8]);
-                            filedata[8, challenge] = Double.Parse(values[9]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
+                            filedata[4, pointindex] = Double.Parse(values[5]);
+                            filedata[5, pointindex] = Double.Parse(values[6]);
+                            filedata[6, pointindex] = Double.Parse(values[7]);
+                            filedata[7, pointindex] = Double.Parse(values[8]);
+                            filedata[8, pointindex] = Double.Parse(values[9]);
                             break;
                         case 11:
-                            filedata[0, challenge] = Double.Parse(values[1]);
-                            filedata[1, challenge] = Double.Parse(values[2]);
-                            filedata[2, challenge] = Double.Parse(values[3]);
-                            filedata[3, challenge] = Double.Parse(values[4]);
-                            filedata[4, challenge] = Double.Parse(values[5]);
-                            filedata[5, challenge] = Double.Parse(values[6]);
-                            filedata[6, challenge] = Double.Parse(values[7]);
-                            filedata[7, challenge] = Double.Parse(values[8]);
-                            filedata[8, challenge] = Double.Parse(values[9]);
-                            filedata[9, challenge] = Double.Parse(values[10]);
+                            filedata[0, pointindex] = Double.Parse(values[1]);
+                            filedata[1, pointindex] = Double.Parse(values[2]);
+                            filedata[2, pointindex] = Double.Parse(values[3]);
+                            filedata[3, pointindex] = Double.Parse(values[4]);
+                            filedata[4, pointindex] = Double.Parse(values[5]);
+                            filedata[5, pointindex] = Double.Parse(values[6]);
+                            filedata[6, pointindex] = Double.Parse(values[7]);
+                            filedata[7, pointindex] = Double.Parse(values[8]);
+                            filedata[8, pointindex] = Double.Parse(values[9]);
+                            filedata[9, pointindex] = Double.Parse(values[10]);
                             break;
                     }
                     // Field 0 is always taken as the wavelength. A line with no number there, such
                     // as a text header, throws and the whole open returns -1.
-                    filexwavelen[challenge] = Double.Parse(values[0]);
-                    challenge++;
+                    filexwavelen[pointindex] = Double.Parse(values[0]);
+                    pointindex++;
                     // Sets how many points load_file_data plots. It is updated line by line, so it
                     // matches the last file that reached this point.
-                    lllll = challenge;
+                    pointcount = pointindex;
 
                 }
                 // The result comes from the field count of the last line only, so the file is
                 // assumed to have the same column count on every line.
                 datacount = srcount;
-                challenge = 0;
+                pointindex = 0;
 
                 //关闭打开的文件流
                 sr.Close();
@@ -311,7 +309,7 @@ namespace Gallavio
 
         }
        
-        public static int lllll;
+        public static int pointcount;
         /// <summary>
         /// 从文件中读取数据载入到Zedgraph中
         /// </summary>
@@ -344,9 +342,9 @@ namespace Gallavio
             }
             else
             {
-                // The normal path plots column k over the lllll points of the last open. k
+                // The normal path plots column k over the pointcount points of the last open. k
                 // must be below 10.
-                for (int i = 0; i < lllll; i++)
+                for (int i = 0; i < pointcount; i++)
                 {
 
                     point.Add(filexwavelen[i], filedata[k, i]);
