@@ -200,7 +200,7 @@ namespace Gallavio
                 {
                     block_sum_signal += signaldata[n];
                 }
-                block_avg = (float)block_sum_signal / block_size;                //求解平均值
+                block_avg = block_sum_signal / block_size;                //求解平均值
                 int t = 0;
                 for (int m = 0; m < block_size; m++)
                 {
@@ -225,9 +225,9 @@ namespace Gallavio
             try
             {
                 // lenght must not exceed data.Length and must be at least 4, because the tail
-                // fix-up below reads StrategyData[datalength - 4].
+                // fix-up below reads filtered[datalength - 4].
                 int datalength = lenght;
-                double[] StrategyData = new double[datalength];
+                double[] filtered = new double[datalength];
                 float[] base_signal_after_baseline_data_1 = new float[datalength];
                 float[] base_signal_after_baseline_data_2 = new float[datalength];
                 float[] base_signal_after_baseline_data_3 = new float[datalength];
@@ -299,21 +299,20 @@ namespace Gallavio
 
                 for (int i = 0; i < datalength; i++)
                 {
-                    StrategyData[i] = base_signal_after_baseline_data_2[i];
+                    filtered[i] = base_signal_after_baseline_data_2[i];
                 }
                 // The last three points are flattened to the fourth-from-last value to hide edge
                 // artefacts of the padded smoothing.
-                StrategyData[datalength - 3] = StrategyData[datalength - 4];
-                StrategyData[datalength - 2] = StrategyData[datalength - 4];
-                StrategyData[datalength - 1] = StrategyData[datalength - 4];
-                return StrategyData;
+                filtered[datalength - 3] = filtered[datalength - 4];
+                filtered[datalength - 2] = filtered[datalength - 4];
+                filtered[datalength - 1] = filtered[datalength - 4];
+                return filtered;
             }
             catch
             {
                 // On any failure returns all zeros sized to Form1.CCD_DATA_PACK_SIZE, which can
                 // differ from lenght.
-                double[] StrategyData = new double[Form1.CCD_DATA_PACK_SIZE];
-                return StrategyData;
+                return new double[Form1.CCD_DATA_PACK_SIZE];
             }
         }
 
@@ -337,8 +336,7 @@ namespace Gallavio
             // The normal-equation matrix has order + 1 unknowns; coefficients come back lowest
             // power first, so result[0] is the constant term. At least order + 1 distinct x values
             // are needed for a unique solution.
-            double[] armA = Cal_Guass(array, order + 1);			//高斯计算结果
-            return armA;
+            return Cal_Guass(array, order + 1);			//高斯计算结果
         }
 
         /// <summary>
@@ -350,8 +348,7 @@ namespace Gallavio
         public static double[] Linear(double[] y, double[] x)
         {
             // Returns {intercept, slope} for y = a + b*x.
-            double[] result = Polyfit(y, x, 1);				
-            return result;
+            return Polyfit(y, x, 1);
         }
 
         /// <summary>
@@ -465,19 +462,18 @@ namespace Gallavio
 
                 for (int j = i + 1; j < count; j++)
                 {
-                    double gus = guass[j, i] / guass[i, i];
+                    double factor = guass[j, i] / guass[i, i];
 
                     for (int m = i; m <= count; m++)
                     {
-                        guass[j, m] = guass[j, m] - guass[i, m] * gus;
+                        guass[j, m] = guass[j, m] - guass[i, m] * factor;
                     }
                 }
             }
 
             // At this point guass is upper triangular in its first count columns, with the
             // right-hand side in column count.
-            double[] result = Get_Value(guass, count);
-            return result;
+            return Get_Value(guass, count);
         }
 
         /// <summary>
@@ -747,85 +743,82 @@ namespace Gallavio
         {
             int datalength = lenght;
             int WindowWidth = 7;
-            double[] StrategyData = new double[lenght];
-            double[] data_temp2_3 = new double[lenght];
-            for (int i = 0; i < StrategyData.Length; i++)
+            double[] baseline = new double[lenght];
+            double[] padded = new double[lenght];
+            for (int i = 0; i < baseline.Length; i++)
             {
-                StrategyData[i] = origin_signal_1[i];
+                baseline[i] = origin_signal_1[i];
             }
-            for (int i = 0; i < data_temp2_3.Length; i++)
+            for (int i = 0; i < padded.Length; i++)
             {
-                data_temp2_3[i] = origin_signal_1[i];
+                padded[i] = origin_signal_1[i];
             }
             for (int loop = 0; loop < 20; loop++)
             {
                 // Half-width of the window; the padding below adds one repeated edge sample per
                 // side num times, so every window of WindowWidth samples stays in range.
                 int num = (WindowWidth - 1) / 2;
-                double[] data_temp4_7 = null;
+                double[] widened = null;
                 for (int i = 0; i < num; i++)
                 {
                     // Each padding step grows the previous padded array, so after the loop it is
                     // datalength + 2*num long; both edges repeat the last padded sample.
-                    data_temp4_7 = new double[data_temp2_3.Length + 2];
-                    data_temp4_7[0] = data_temp2_3[0];
-                    for (int t = 0; t < data_temp2_3.Length; t++)
+                    widened = new double[padded.Length + 2];
+                    widened[0] = padded[0];
+                    for (int t = 0; t < padded.Length; t++)
                     {
-                        data_temp4_7[1 + t] = data_temp2_3[t];
+                        widened[1 + t] = padded[t];
                     }
-                    data_temp4_7[data_temp4_7.Length - 1] = data_temp2_3[data_temp2_3.Length - 1];
-                    data_temp2_3 = data_temp4_7;
+                    widened[widened.Length - 1] = padded[padded.Length - 1];
+                    padded = widened;
 
                 }
 
-                double[] data_medianbuffer1_2 = new double[datalength];
+                double[] localmean = new double[datalength];
                 for (int j = 0; j < datalength; j++)
                 {
 
-                    // Length reduces to WindowWidth; despite the names, the window gives a mean,
-                    // not a median.
-                    double[] data_medianbuffer1_3 = new double[j + WindowWidth - (j)];
-                    for (int y = 0; y < data_medianbuffer1_3.Length; y++)
+                    double[] window = new double[WindowWidth];
+                    for (int y = 0; y < window.Length; y++)
                     {
-                        data_medianbuffer1_3[y] = data_temp4_7[y + j];
+                        window[y] = widened[y + j];
                     }
                     double m = 0;
-                    for (int i = 0; i < data_medianbuffer1_3.Length; i++)
+                    for (int i = 0; i < window.Length; i++)
                     {
-                        m += data_medianbuffer1_3[i];
+                        m += window[i];
                     }
-                    double mid_value = m / data_medianbuffer1_3.Length;
-                    data_medianbuffer1_2[j] = mid_value;
+                    localmean[j] = m / window.Length;
                 }
 
-                double[] data_firstfilter1_5 = new double[datalength];
+                double[] residual = new double[datalength];
                 for (int n = 0; n < datalength; n++)
                 {
-                    data_firstfilter1_5[n] = StrategyData[n] - data_medianbuffer1_2[n];
+                    residual[n] = baseline[n] - localmean[n];
                     // Only points above the mean are lowered; peaks are clipped each pass while
                     // valleys stay as they are.
-                    if (data_firstfilter1_5[n] > 0)
+                    if (residual[n] > 0)
                     {
-                        StrategyData[n] = data_medianbuffer1_2[n];
+                        baseline[n] = localmean[n];
                     }
                 }
                 WindowWidth = WindowWidth + 4;
-                // The next pass pads the clipped signal itself, as StrategyData and data_temp2_3
+                // The next pass pads the clipped signal itself, as baseline and padded
                 // now share one array.
-                data_temp2_3 = StrategyData;
+                padded = baseline;
             }
 
-            double[] origin_signal_2 = new double[datalength];
+            double[] corrected = new double[datalength];
             for (int i = 0; i < datalength; i++)
             {
-                origin_signal_2[i] = origin_signal_1[i] - StrategyData[i];
+                corrected[i] = origin_signal_1[i] - baseline[i];
                 // Negative residuals are clamped to 0, so the output is never negative.
-                if (origin_signal_2[i] < 0)
+                if (corrected[i] < 0)
                 {
-                    origin_signal_2[i] = 0;
+                    corrected[i] = 0;
                 }
             }
-            return origin_signal_2;
+            return corrected;
 
         }
 
@@ -839,16 +832,16 @@ namespace Gallavio
             // The input must have at least Form1.CCD_DATA_PACK_SIZE samples (and at least 2). The
             // output is always 2048 long.
             int origindatalength = Form1.CCD_DATA_PACK_SIZE;
-            int spare = 2048;  //插值后的数据量
-            double[] process = new double[spare];
+            int outputlength = 2048;  //插值后的数据量
+            double[] process = new double[outputlength];
             double[] interpolation_TEMP = new double[origindatalength + 3];
             decimal m = 0;
-            if (origindatalength < spare)
+            if (origindatalength < outputlength)
             {
                 // Integer upsampling factor, rounded; e.g. 1024 points gives 2 and 500 gives 4
                 // (4.096 rounded). If origindatalength >= 2048, m stays 0 and the result is all
                 // zeros.
-                m = Math.Round(spare / (decimal)origindatalength); //获取插值的倍数
+                m = Math.Round(outputlength / (decimal)origindatalength); //获取插值的倍数
             }
             for (int i = 0; i < origindatalength; i++)            //插值数据构造
             {
@@ -860,23 +853,22 @@ namespace Gallavio
             interpolation_TEMP[origindatalength + 1] = 2 * origin_signal[origindatalength - 1] - origin_signal[origindatalength - 2];
             interpolation_TEMP[origindatalength + 2] = origin_signal[origindatalength - 1];
             int t = 0;
-            // Catmull-Rom spline between num2 and num3 at u = 1/m, 2/m, ... 1. For factor m this
+            // Catmull-Rom spline between p1 and p2 at u = 1/m, 2/m, ... 1. For factor m this
             // writes origindatalength*m values; e.g. 500*4 = 2000, leaving the last 48 at 0, while
             // a rounding up past 2048 would overflow process.
             for (int k = 1; k < origindatalength + 1; k++)              //循环
             {
-                double num1 = interpolation_TEMP[k - 1];
-                double num2 = interpolation_TEMP[k];
-                double num3 = interpolation_TEMP[k + 1];
-                double num4 = interpolation_TEMP[k + 2];
+                double p0 = interpolation_TEMP[k - 1];
+                double p1 = interpolation_TEMP[k];
+                double p2 = interpolation_TEMP[k + 1];
+                double p3 = interpolation_TEMP[k + 2];
                 for (int n = 0; n < m; n++)
                 {
-                    double uint1 = (double)((n + 1) * (1 / m));
-                    double uint2 = uint1 * uint1;
-                    double uint3 = uint2 * uint1;
-                    double importvalue = 0.5 * (2 * num2 + (num3 - num1) * uint1 + (2 * num1 - 5 * num2 + 4 * num3 - num4) * uint2
-                        + (3 * num2 - num1 - 3 * num3 + num4) * uint3);
-                    process[t] = importvalue;
+                    double u = (double)((n + 1) * (1 / m));
+                    double u2 = u * u;
+                    double u3 = u2 * u;
+                    process[t] = 0.5 * (2 * p1 + (p2 - p0) * u + (2 * p0 - 5 * p1 + 4 * p2 - p3) * u2
+                        + (3 * p1 - p0 - 3 * p2 + p3) * u3);
                     t++;
                 }
             }
