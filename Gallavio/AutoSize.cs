@@ -49,29 +49,29 @@ namespace Gallavio
             // Scales from the recorded originals every time, not incrementally, so rounding does
             // not accumulate; e.g. an 800 wide form resized to 1200 gives wScale 1.5 and a Left of
             // 10 becomes 15.
-            float wScale = (float)mForm.Width / (float)oldCtrl[0].Width;
-            float hScale = (float)mForm.Height / (float)oldCtrl[0].Height;
+            float wScale = (float)mForm.Width / oldCtrl[0].Width;
+            float hScale = (float)mForm.Height / oldCtrl[0].Height;
 
             int cLeft;
             int cTop;
             int cWidth;
             int cHeight;
-            int ctrLeft = 1;
+            int ctrlIndex = 1;
             // Relies on the controls being in the same order and count as at initialisation;
             // adding or removing a control in between misaligns sizes or throws
             // ArgumentOutOfRange.
             foreach (Control c in mForm.Controls)
             {
-                cLeft = oldCtrl[ctrLeft].Left;
-                cTop = oldCtrl[ctrLeft].Top;
-                cWidth = oldCtrl[ctrLeft].Width;
-                cHeight = oldCtrl[ctrLeft].Height;
+                cLeft = oldCtrl[ctrlIndex].Left;
+                cTop = oldCtrl[ctrlIndex].Top;
+                cWidth = oldCtrl[ctrlIndex].Width;
+                cHeight = oldCtrl[ctrlIndex].Height;
 
                 c.Left = (int)(cLeft * wScale);
                 c.Top = (int)(cTop * hScale);
                 c.Width = (int)(cWidth * wScale);
                 c.Height = (int)(cHeight * hScale);
-                ctrLeft++;
+                ctrlIndex++;
             }
 
         }
