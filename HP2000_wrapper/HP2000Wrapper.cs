@@ -388,9 +388,8 @@ namespace HP2000_wrapper
             // One-byte out buffer, so the value read ranges from 0 to 255. The return byte is
             // ignored, and the value is returned whether or not the call succeeded.
             byte[] num = new byte[1];
-            byte ret = PT50030dll.readPixelAccumulation(num);
-            int i = num[0];
-            return i;
+            PT50030dll.readPixelAccumulation(num);
+            return num[0];
         }
 
         /// <summary>
@@ -416,8 +415,7 @@ namespace HP2000_wrapper
             byte[] num = new byte[1];
             // Same one-byte read as readPixelAccumulation, so the gain value ranges from 0 to 255.
             PT50030dll.readGain(num);
-            int i = num[0];
-            return i;
+            return num[0];
         }
 
 
@@ -428,13 +426,9 @@ namespace HP2000_wrapper
         public byte[] readAngle()
         {
             
-            // Two bytes from the device, returned raw. The combined value res (high byte first,
-            // e.g. 0x01, 0x2C gives 300) is not what the method returns.
+            // Two bytes from the device, returned raw, high byte first (0x01, 0x2C is 300).
             byte[] num = new byte[2];
-            int res = 0;
-            byte ret = PT50030dll.readAngle(num);
-            res = num[0];
-            res=(res<<8)+num[1];
+            PT50030dll.readAngle(num);
             return num;
 
         }
@@ -473,9 +467,7 @@ namespace HP2000_wrapper
         /// <returns></returns>
         public int getSpectrumDataReadyFlag()
         {
-            int flag = 0;
-            flag = PT50030dll.getSpectrumDataReadyFlag();
-            return flag;
+            return PT50030dll.getSpectrumDataReadyFlag();
         }
 
         /// <summary>
@@ -1561,7 +1553,7 @@ namespace HP2000_wrapper
                 {
                     for (int i = 0; i < original_data.Length; i++)
                     {
-                        denoised_data[i] = (float)original_dark[i];
+                        denoised_data[i] = original_dark[i];
                     }
                 }
             }
@@ -1576,10 +1568,10 @@ namespace HP2000_wrapper
         /// <param name="sigma_selected">降噪参数</param>
         /// <param name="deductdark">是否消暗电流</param>
         /// <param name="linear">是否线性度修正</param>
-        /// <param name="wavecorretion">是否消平整度修正</param>
+        /// <param name="shapecorrection">是否消平整度修正</param>
         /// <param name="pixaddnum">光谱积分参数</param>
         /// <returns></returns>
-        public float[] getdata1(double[] original_data, int sigma_selected, bool deductdark, bool linear, bool wavecorretion, int pixaddnum)
+        public float[] getdata1(double[] original_data, int sigma_selected, bool deductdark, bool linear, bool shapecorrection, int pixaddnum)
         {
 
 
@@ -1610,7 +1602,7 @@ namespace HP2000_wrapper
                 linerdata1[i] = original_dark1[i];
             }
 
-            if (wavecorretion)
+            if (shapecorrection)
             {
                 // The shape result is capped at 65535, the 16-bit full-scale count, before
                 // linearity is applied.
@@ -1627,7 +1619,7 @@ namespace HP2000_wrapper
             {
                 for (int i = 0; i < original_data.Length; i++)
                 {
-                    g_powerarray[i] = (float)linerdata1[i];
+                    g_powerarray[i] = linerdata1[i];
                 }
             }
 
@@ -1654,7 +1646,7 @@ namespace HP2000_wrapper
             {
                 for (int i = 0; i < original_data.Length; i++)
                 {
-                    g_powerarray[i] = (float)linear_power1[i];
+                    g_powerarray[i] = linear_power1[i];
                 }
             }
             else
@@ -1682,10 +1674,10 @@ namespace HP2000_wrapper
         /// <param name="sigma_selected">降噪参数</param>
         /// <param name="deductdark">是否消暗电流</param>
         /// <param name="linear">是否线性度修正</param>
-        /// <param name="wavecorretion">是否消平整度修正</param>
+        /// <param name="shapecorrection">是否消平整度修正</param>
         /// <param name="pixaddnum">光谱积分参数</param>
         /// <returns></returns>
-        public float[] getdata2(double[] original_data, int sigma_selected, bool deductdark, bool linear, bool wavecorretion, int pixaddnum)
+        public float[] getdata2(double[] original_data, int sigma_selected, bool deductdark, bool linear, bool shapecorrection, int pixaddnum)
         {
 
 
@@ -1735,7 +1727,7 @@ namespace HP2000_wrapper
             {
                 for (int i = 0; i < 4096; i++)
                 {
-                    denoised_data[i] = (float)linear_power1[i];
+                    denoised_data[i] = linear_power1[i];
                 }
             }
             else
@@ -1751,7 +1743,7 @@ namespace HP2000_wrapper
 
 
             // Shape runs last in getdata2, on the smoothed data, and is capped at 65535.
-            if (wavecorretion)
+            if (shapecorrection)
             {
                 spdll.shapeCalibration(denoised_data, g_powerarray, shapefactorarraysp, pixaddnum);
                 for (int i = 0; i < 4096; i++)
@@ -1766,7 +1758,7 @@ namespace HP2000_wrapper
             {
                 for (int i = 0; i < 4096; i++)
                 {
-                    g_powerarray[i] = (float)denoised_data[i];
+                    g_powerarray[i] = denoised_data[i];
                 }
             }
 
